@@ -150,9 +150,6 @@ namespace HID_Configuration_Editor
                     // a unit. "txtKEY_1" becomes "KEY_1" only because the next character is 'K'.
                     key = key.TrimStart(("txt").ToCharArray());
 
-                    textToSave += indent(2) + "<" + key + ">\r\n";
-                    textToSave += indent(3) + "<ACTION>\r\n";
-
                     int pos;
                     if((pos = text.IndexOf("shift")) >= 0)
                     {
@@ -215,7 +212,7 @@ namespace HID_Configuration_Editor
                         else
                         {
                             // Reached only for a single character that is not in the table. The
-                            // key's opening tags have already been appended by this point.
+                            // key is left out, as nothing of it has been appended yet.
                             continue;
                         }
                     }
@@ -223,6 +220,8 @@ namespace HID_Configuration_Editor
                     // MODIFIERS is written as a decimal number and USAGEID as hex, each padded to
                     // two digits. Example: modifiers 6 gives "06" and usage id 30 gives "1e". The
                     // reader in btnOpen_Click parses them with the same bases.
+                    textToSave += indent(2) + "<" + key + ">\r\n";
+                    textToSave += indent(3) + "<ACTION>\r\n";
                     textToSave += indent(4) + "<KEYBOARD MODIFIERS = \"" + modifiersCode.ToString().PadLeft(2,'0');
                     textToSave += "\" USAGEID = \"" + usageId.ToString("x").PadLeft(2, '0') + "\"/>\r\n";
                     textToSave += indent(3) + "</ACTION>\r\n";
@@ -1008,7 +1007,7 @@ namespace HID_Configuration_Editor
             string textToSave = GenerateCode();
 
             string filename = dlgSave.FileName;
-            string[] splitNames = filename.Split(('\\'));
+            string[] splitNames = filename.Split((Path.DirectorySeparatorChar));
             string name = splitNames[splitNames.Length - 1];
             string real_name;
 
@@ -1026,7 +1025,7 @@ namespace HID_Configuration_Editor
             sw.Close();
 
             // Save the image as JPG
-            picScreenImage.Image.Save(name.Replace(".hid", ".jpg"));
+            picScreenImage.Image.Save(name.Replace(".hid", ".jpg"), System.Drawing.Imaging.ImageFormat.Jpeg);
 
             // To start with, open the HID-file
             FileStream outStream = File.Create(dlgSave.FileName);

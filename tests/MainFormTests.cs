@@ -178,5 +178,20 @@ namespace HID_Configuration_Editor.Tests
                 Assert.Contains("<KEY_3>\r\n         <ACTION>\r\n            <KEYBOARD MODIFIERS = \"03\" USAGEID = \"00\"/>", code);
             }
         }
+
+        [Fact]
+        public void GenerateCode_LeavesOutSingleCharacterMissingFromTable()
+        {
+            using(MainForm form = new MainForm())
+            {
+                Field<TextBox>(form, "txtKEY_4").Text = "#";
+                Field<TextBox>(form, "txtKEY_5").Text = "b";
+
+                XmlNodeList keys = Parse(form, GenerateCode(form));
+
+                Assert.Equal(1, keys.Count);
+                Assert.Equal("KEY_5", keys[0].Name);
+            }
+        }
     }
 }
