@@ -27,6 +27,14 @@ namespace HID_Configuration_Editor.Tests
                 .Invoke(target, args);
         }
 
+        /// <summary>
+        /// The opening of one key's element as GenerateCode writes it.
+        /// </summary>
+        static string KeyElement(string key, string modifiers, string usageId)
+        {
+            return "<" + key + ">\r\n         <ACTION>\r\n            <KEYBOARD MODIFIERS = \"" + modifiers + "\" USAGEID = \"" + usageId + "\"/>";
+        }
+
         static string GenerateCode(MainForm form)
         {
             return (string)Call(form, "GenerateCode");
@@ -131,9 +139,9 @@ namespace HID_Configuration_Editor.Tests
                 string code = GenerateCode(form);
 
                 Assert.StartsWith("<!-- Generated with HID Configuration Editor version ", code);
-                Assert.Contains("<KEY_1>\r\n         <ACTION>\r\n            <KEYBOARD MODIFIERS = \"01\" USAGEID = \"04\"/>", code);
-                Assert.Contains("<KEY_5>\r\n         <ACTION>\r\n            <KEYBOARD MODIFIERS = \"02\" USAGEID = \"3e\"/>", code);
-                Assert.Contains("<KEY_VOL_UP>\r\n         <ACTION>\r\n            <KEYBOARD MODIFIERS = \"12\" USAGEID = \"1e\"/>", code);
+                Assert.Contains(KeyElement("KEY_1", "01", "04"), code);
+                Assert.Contains(KeyElement("KEY_5", "02", "3e"), code);
+                Assert.Contains(KeyElement("KEY_VOL_UP", "12", "1e"), code);
                 Assert.DoesNotContain("KEY_2", code);
                 Assert.Equal(3, Parse(form, code).Count);
             }
@@ -173,9 +181,9 @@ namespace HID_Configuration_Editor.Tests
 
                 string code = GenerateCode(form);
 
-                Assert.Contains("<KEY_1>\r\n         <ACTION>\r\n            <KEYBOARD MODIFIERS = \"05\" USAGEID = \"14\"/>", code);
-                Assert.Contains("<KEY_2>\r\n         <ACTION>\r\n            <KEYBOARD MODIFIERS = \"02\" USAGEID = \"08\"/>", code);
-                Assert.Contains("<KEY_3>\r\n         <ACTION>\r\n            <KEYBOARD MODIFIERS = \"03\" USAGEID = \"00\"/>", code);
+                Assert.Contains(KeyElement("KEY_1", "05", "14"), code);
+                Assert.Contains(KeyElement("KEY_2", "02", "08"), code);
+                Assert.Contains(KeyElement("KEY_3", "03", "00"), code);
             }
         }
 
