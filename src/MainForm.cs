@@ -197,10 +197,10 @@ namespace HID_Configuration_Editor
                     // written as "00".
                     if(text.Length != 0)
                     {
-                        // A word the table does not know falls back to its first letter. If that
-                        // letter is not in the table either, the indexer gives null and the int
-                        // cast throws.
-                        if(text.Length > 1 && !hidTable.Table.ContainsKey(text))
+                        // A word the table does not know falls back to its first letter, if the
+                        // table holds that letter.
+                        if(text.Length > 1 && !hidTable.Table.ContainsKey(text) &&
+                            hidTable.Table.ContainsKey(text[0].ToString()))
                         {
                             // We need the first letter only
                             usageId = (int)(hidTable.Table[text[0].ToString()]);
@@ -211,8 +211,9 @@ namespace HID_Configuration_Editor
                         }
                         else
                         {
-                            // Reached only for a single character that is not in the table. The
-                            // key is left out, as nothing of it has been appended yet.
+                            // Reached for a single character, or a word and its first letter, that
+                            // the table does not hold. The key is left out, as nothing of it has
+                            // been appended yet.
                             continue;
                         }
                     }
@@ -1064,7 +1065,10 @@ namespace HID_Configuration_Editor
         {
             if (dlgLoadImage.ShowDialog() == DialogResult.OK) 
             {         
+                Image oldImage = picScreenImage.Image;
                 picScreenImage.Image = Image.FromFile(dlgLoadImage.FileName);
+                if(oldImage != null)
+                    oldImage.Dispose();
                 hidImageName = dlgLoadImage.FileName;
                 // Saving is enabled only after an image has been loaded or a profile opened,
                 // because btnSave_Click saves picScreenImage.Image.
@@ -1102,6 +1106,10 @@ namespace HID_Configuration_Editor
 
         private void btnOpen_Click(object sender, System.EventArgs e)
         {
+            // Open the file
+            if(dlgOpenConfig.ShowDialog() != DialogResult.OK)
+                return;
+
             // Empty all edit controls
             foreach(Control c in this.Controls)
             {
@@ -1110,10 +1118,6 @@ namespace HID_Configuration_Editor
                     c.Text = "";
                 }
             }
-
-            // Open the file
-            if(dlgOpenConfig.ShowDialog() != DialogResult.OK)
-                return;
 
             // Read all required data from the file and update UI
             TarInputStream inp = new TarInputStream(File.OpenRead(dlgOpenConfig.FileName));
@@ -1151,7 +1155,9 @@ namespace HID_Configuration_Editor
 
                 XmlNode action, keyboard;
                 XmlAttributeCollection attributes;
-                // nodes stays null when the package has no ".kcf" entry.
+                // nodes stays null when the package has no ".kcf" entry, and then no box is filled.
+                if(nodes == null)
+                    return;
                 foreach (XmlNode xn in nodes)
                 {
                     action = xn.FirstChild;

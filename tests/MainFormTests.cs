@@ -156,6 +156,26 @@ namespace HID_Configuration_Editor.Tests
                 Field<TextBox>(form, "txtKEY_STAR").Text = "shift f5";
                 Field<TextBox>(form, "txtKEY_CAM").Text = "ctrl shift alt win";
 
+                // Cancelling the file dialog keeps what the boxes hold.
+                form.Show();
+                Timer cancel = new Timer();
+                cancel.Interval = 200;
+                cancel.Tick += delegate
+                {
+                    foreach(Form dialog in Application.OpenForms)
+                    {
+                        if(dialog != form)
+                        {
+                            dialog.DialogResult = DialogResult.Cancel;
+                            break;
+                        }
+                    }
+                };
+                cancel.Start();
+                Call(form, "btnOpen_Click", form, EventArgs.Empty);
+                cancel.Stop();
+                Assert.Equal("ctrl a", Field<TextBox>(form, "txtKEY_1").Text);
+
                 foreach(XmlNode key in Parse(form, GenerateCode(form)))
                 {
                     XmlAttributeCollection attributes = key.FirstChild.FirstChild.Attributes;
@@ -188,11 +208,12 @@ namespace HID_Configuration_Editor.Tests
         }
 
         [Fact]
-        public void GenerateCode_LeavesOutSingleCharacterMissingFromTable()
+        public void GenerateCode_LeavesOutCharacterOrWordMissingFromTable()
         {
             using(MainForm form = new MainForm())
             {
                 Field<TextBox>(form, "txtKEY_4").Text = "#";
+                Field<TextBox>(form, "txtKEY_6").Text = "shift ##";
                 Field<TextBox>(form, "txtKEY_5").Text = "b";
 
                 XmlNodeList keys = Parse(form, GenerateCode(form));
