@@ -145,10 +145,10 @@ namespace HID_Configuration_Editor
                     if(text.Length == 0)
                         continue;
 
-                    string key = txt.Name.ToString();
+                    string key = txt.Name;
                     // TrimStart removes any leading 't' or 'x' characters, not the "txt" prefix as
                     // a unit. "txtKEY_1" becomes "KEY_1" only because the next character is 'K'.
-                    key = key.TrimStart(("txt").ToCharArray());
+                    key = key.TrimStart("txt".ToCharArray());
 
                     int pos;
                     if((pos = text.IndexOf("shift")) >= 0)
@@ -1169,7 +1169,7 @@ namespace HID_Configuration_Editor
                         // Matches a text box to an XML element by dropping "txt" from its name.
                         // This must stay consistent with how GenerateCode derives the element
                         // name.
-                        if(c is System.Windows.Forms.TextBox && c.Name.ToString().Replace("txt", "") == xn.Name) 
+                        if(c is System.Windows.Forms.TextBox && c.Name.Replace("txt", "") == xn.Name) 
                         {
                             try
                             {
