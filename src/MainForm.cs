@@ -1010,16 +1010,16 @@ namespace HID_Configuration_Editor
             string filename = dlgSave.FileName;
             string[] splitNames = filename.Split((Path.DirectorySeparatorChar));
             string name = splitNames[splitNames.Length - 1];
-            string real_name;
+            string kcfName;
 
             // The replacement is case-sensitive, and the lowered name is what is stored as the tar
             // entry.
-            real_name = name.Replace(".hid", ".kcf");
-            real_name = real_name.ToLower();
+            kcfName = name.Replace(".hid", ".kcf");
+            kcfName = kcfName.ToLower();
             // Temporary files are written under the bare file name, so they land in the current
             // working directory, not the folder chosen in the dialog. They are deleted after the
             // archive is built.
-            FileStream fs = File.OpenWrite(real_name);
+            FileStream fs = File.OpenWrite(kcfName);
 
             StreamWriter sw = new StreamWriter(fs);
             sw.Write(textToSave);
@@ -1033,7 +1033,7 @@ namespace HID_Configuration_Editor
             TarArchive tarArchive = TarArchive.CreateOutputTarArchive(outStream);
 
             // Add kcf first and then the image (required)
-            TarEntry tarKcfEntry = TarEntry.CreateEntryFromFile(real_name);
+            TarEntry tarKcfEntry = TarEntry.CreateEntryFromFile(kcfName);
             // Adds the key map first and then the image. The reader stops once both have been
             // seen, and it treats every entry whose name lacks ".kcf" as the image.
             tarArchive.WriteEntry(tarKcfEntry, true);
@@ -1046,7 +1046,7 @@ namespace HID_Configuration_Editor
 
             // Clean up
             File.Delete(name.Replace(".hid", ".jpg"));
-            File.Delete(real_name);
+            File.Delete(kcfName);
 
 
         }
